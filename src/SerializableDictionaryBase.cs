@@ -1,0 +1,6 @@
+public abstract class SerializableDictionaryBase
+{
+    public abstract class Storage
+    {
+    }
+}
