@@ -26,10 +26,10 @@ public class Program
         "#G#########",
         "K..B..D...#",
         "#....E#...#",
-        "#A....#...#",
-        "#.....#####",
-        "Ws.R..#####",
-        "###########",
+        "#.....#...#",
+        "#R....#####",
+        "#s.A..#####",
+        "#W#########",
     };
 
     Dictionary<string, Button> buttons = new Dictionary<string, Button>();
