@@ -110,7 +110,6 @@ namespace UnityEngine
             set { p?.children.Remove(this); p = value; value?.children.Add(this); }
         }
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         // Parents' rotation and scale do not carry to children.
@@ -365,7 +364,7 @@ namespace UnityEngine
                     Send(b, message, arg);
         }
 
-        internal static bool Live(Collider c) => c.enabled && !c.gameObject.destroyed && c.gameObject.inScene && c.gameObject.activeInHierarchy;
+        internal static bool Live(Collider c) => c.enabled && !c.gameObject.destroyed && c.gameObject.activeInHierarchy;
 
         internal static IEnumerable<Collider> Colliders() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled);
 
