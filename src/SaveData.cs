@@ -3,6 +3,7 @@ using UnityEngine;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Formats.Nrbf;
 
 
 public class SaveData
@@ -27,10 +28,11 @@ public class SaveData
         System.IO.Directory.CreateDirectory(destination);
 
         BinaryFormatter bFormatter = new BinaryFormatter();
-        FileStream file = new FileStream(destination + fileName + ".txt", FileMode.Create);
+        MemoryStream file = new MemoryStream();
         try
         {
             bFormatter.Serialize(file, objectToSave);
+            File.WriteAllBytes(destination + fileName + ".txt", file.ToArray());
         }
         catch (SerializationException e)
         {
@@ -47,13 +49,12 @@ public class SaveData
     {
         string destination = Application.persistentDataPath + "/saves/" + profilID + "/";
 
-        BinaryFormatter bFormatter = new BinaryFormatter();
 		FileStream file = new FileStream(destination + key + ".txt", FileMode.Open);
 
 		T t = default(T);
 		try
         {
-            t = (T)bFormatter.Deserialize(file);
+            t = ((PrimitiveTypeRecord<T>)NrbfDecoder.Decode(file)).Value;
         }
         catch (SerializationException e)
         {

@@ -295,8 +295,10 @@ public class GameTests : IDisposable
     {
         var output = new StringWriter();
         Console.SetOut(output);
+        SaveData.Save("kept", "object", 0);
         SaveData.Save(new GameObject("not serialisable"), "object", 0);
         Assert.StartsWith("Save failed", output.ToString());
+        Assert.Equal("kept", SaveData.Load<string>("object", 0));
     }
 
     [Fact]
