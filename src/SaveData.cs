@@ -68,7 +68,7 @@ public class SaveData
         return t;
     }
 
-	public static bool CheckExit(int profilID)
+	public static bool CheckExist(int profilID)
     {
 		string destination = Application.persistentDataPath + "/saves/" + profilID + "/";
 		return Directory.Exists(destination);

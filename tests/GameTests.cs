@@ -88,7 +88,7 @@ public class GameTests : IDisposable
     {
         var output = Run(Menu, "click OnClick_NewGame 0", "type Ana", "type", "click OnClick_CreateProfil", "wait 0.1", "show");
         Assert.Contains("scene 1", output);
-        Assert.False(SaveData.CheckExit(0));
+        Assert.False(SaveData.CheckExist(0));
     }
 
     [Fact]
@@ -285,9 +285,9 @@ public class GameTests : IDisposable
         SaveData.Save(42, "answer", 3);
         Assert.True(File.Exists(Path.Combine(data, "saves", "3", "answer.txt")));
         Assert.Equal(42, SaveData.Load<int>("answer", 3));
-        Assert.True(SaveData.CheckExit(3));
+        Assert.True(SaveData.CheckExist(3));
         SaveData.DeleteSave(3);
-        Assert.False(SaveData.CheckExit(3));
+        Assert.False(SaveData.CheckExist(3));
     }
 
     [Fact]

@@ -42,7 +42,7 @@ namespace ValsaRo.ForwardDungeon
             // entries.
             for(int i = 0; i < newProfilObjects.Length; i++)
             {
-                if (SaveData.CheckExit(i))
+                if (SaveData.CheckExist(i))
                 {
                     newProfilObjects[i].SetActive(false);
                     profilObjects[i].SetActive(true);
